@@ -343,7 +343,7 @@ namespace ComImgProc
                         {
                             //获得图像的路径
                             srcImage = ImageProcess.FromFile(imgList[s].FullName);
-                            destFile = destDir + "\\" + GetDestFileName(imgList[s].FileName, fileNewType, changeFileName);
+                            destFile = Path.Combine(destDir, GetDestFileName(imgList[s].FileName, fileNewType, changeFileName));
 
                             //循环进行具体任务
                             for (int index = 0; index < taskList.Count; index++)

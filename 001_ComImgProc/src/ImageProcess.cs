@@ -438,16 +438,20 @@ namespace ComImgProc
                 // 生成灰度图片,操作Bitmap
                 int width = bm.Width;
                 int height = bm.Height;
-                int size = height * 3 * width;
-                byte[] imageBytes = new byte[size];
                 BitmapData srcData = bm.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+                int stride = srcData.Stride;
+                int size = height * stride; // 每行按Stride对齐，行末可能有偏移量
+                byte[] imageBytes = new byte[size];
                 IntPtr srcPtr = srcData.Scan0;
                 System.Runtime.InteropServices.Marshal.Copy(srcPtr, imageBytes, 0, size);
                 double colorTemp = 0;
-                for (int i = 0; i < imageBytes.Length; i += 3)
+                for (int row = 0; row < height; row++) // 逐行操作，跳过每行末尾的偏移量
                 {
-                    colorTemp = (imageBytes[i + 2] * 0.3 + imageBytes[i + 1] * 0.59 + imageBytes[i] * 0.11);
-                    imageBytes[i + 2] = imageBytes[i + 1] = imageBytes[i] = (byte)colorTemp;
+                    for (int i = row * stride; i < row * stride + width * 3; i += 3)
+                    {
+                        colorTemp = (imageBytes[i + 2] * 0.3 + imageBytes[i + 1] * 0.59 + imageBytes[i] * 0.11);
+                        imageBytes[i + 2] = imageBytes[i + 1] = imageBytes[i] = (byte)colorTemp;
+                    }
                 }
                 System.Runtime.InteropServices.Marshal.Copy(imageBytes, 0, srcPtr, size);
                 bm.UnlockBits(srcData);
@@ -576,16 +580,20 @@ namespace ComImgProc
                 // 生成负片（补色）,操作Bitmap
                 int width = bm.Width;
                 int height = bm.Height;
-                int size = height * 3 * width;
-                byte[] imageBytes = new byte[size];
                 BitmapData srcData = bm.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+                int stride = srcData.Stride;
+                int size = height * stride; // 每行按Stride对齐，行末可能有偏移量
+                byte[] imageBytes = new byte[size];
                 IntPtr srcPtr = srcData.Scan0;
                 System.Runtime.InteropServices.Marshal.Copy(srcPtr, imageBytes, 0, size); // Copy the BGR value to the array
-                for (int i = 0; i < imageBytes.Length; i += 3) // 高度和宽度上逐块操作
+                for (int row = 0; row < height; row++) // 高度上逐行操作，跳过每行末尾的偏移量
                 {
-                    imageBytes[i + 2] = (byte)(255 - imageBytes[i + 2]);
-                    imageBytes[i + 1] = (byte)(255 - imageBytes[i + 1]);
-                    imageBytes[i] = (byte)(255 - imageBytes[i]);
+                    for (int i = row * stride; i < row * stride + width * 3; i += 3) // 宽度上逐块操作
+                    {
+                        imageBytes[i + 2] = (byte)(255 - imageBytes[i + 2]);
+                        imageBytes[i + 1] = (byte)(255 - imageBytes[i + 1]);
+                        imageBytes[i] = (byte)(255 - imageBytes[i]);
+                    }
                 }
                 System.Runtime.InteropServices.Marshal.Copy(imageBytes, 0, srcPtr, size);
                 bm.UnlockBits(srcData);
@@ -673,6 +681,9 @@ namespace ComImgProc
                 Graphics g = Graphics.FromImage(bm);
                 g.DrawImage(srcImg, 0, 0);
                 g.Dispose();
+                Bitmap drawn = bm;
+                bm = (Bitmap)drawn.Clone(); // libgdiplus下对画过的位图直接RotateFlip会崩溃或漏掉翻转，故旋转其副本
+                drawn.Dispose();
                 bm.RotateFlip(rotateFlipType);
                 MemoryStream ms = new MemoryStream();
                 bm.Save(ms, srcImg.RawFormat);
