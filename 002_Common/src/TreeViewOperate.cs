@@ -144,6 +144,25 @@ namespace Common
         public static DataTreeNode[] GetTreeNodes(List<DataNode> list, List<DataNode> checkedList, bool sorted)
         {
             DataTreeNode[] nodes = null;
+            try
+            {
+                nodes = GetTreeNodes(list, sorted);
+                if (nodes != null && checkedList != null)
+                {
+                    //在每棵树中查找并选中指定的数据节点
+                    foreach (DataTreeNode node in nodes)
+                    {
+                        foreach (DataNode data in checkedList)
+                        {
+                            SetTreeNodeChecked(node, data, true);
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                nodes = null;
+            }
             return nodes;
         }
         /// <summary>
@@ -308,17 +327,18 @@ namespace Common
                     }
                     else
                     {
-                        // An uncheck is passed both up to the parent, through the same method, and
-                        // down to every child.
+                        // An uncheck clears every ancestor up to the root, walking up only, and
+                        // every descendant, through SetAllTreeNodeChecked, which walks down only.
                         node.Checked = false;
                         TreeNode par = node.Parent;
-                        if (par != null)
+                        while (par != null)
                         {
-                            SetTreeNodeChecked(par, false);
+                            par.Checked = false;
+                            par = par.Parent;
                         }
                         for (int i = 0; i < node.Nodes.Count; i++)
                         {
-                            SetTreeNodeChecked(node.Nodes[i], false);
+                            SetAllTreeNodeChecked(node.Nodes[i], false);
                         }
                     }
                 }
