@@ -65,5 +65,71 @@ namespace Tests
             TreeViewOperate.SetTreeNodeChecked(Find(nodes, 21), false);
             Assert.Equal(new[] { 22 }, TreeViewOperate.GetCheckedList(nodes[1], true).Select(d => d.NodeID));
         }
+
+        [Fact]
+        public void GetTreeNodesBuildsRootsAndChildren()
+        {
+            List<DataNode> list = MakeList();
+            list.Add(new DataNode(9, 99, 1, "orphan", "t"));
+            Assert.Equal(new[] { "1(11(111),12)", "2(21(211),22)" }, TreeViewOperate.GetTreeNodes(list, true).Select(Shape));
+            Assert.Equal(new[] { "2(22,21(211))", "1(12,11(111))" }, TreeViewOperate.GetTreeNodes(list, false).Select(Shape));
+            Assert.Equal("B", TreeViewOperate.GetTreeNodes(list, true)[1].Text);
+            Assert.Null(TreeViewOperate.GetTreeNodes(new List<DataNode> { new DataNode(9, 99, 1, "orphan", "t") }, true));
+        }
+
+        [Fact]
+        public void ReadTreeBack()
+        {
+            List<DataNode> list = MakeList();
+            DataTreeNode[] nodes = TreeViewOperate.GetTreeNodes(list, true);
+            Assert.Equal(new[] { 1, 11, 111, 12 }, TreeViewOperate.GetList(nodes[0]).Select(d => d.NodeID));
+            Assert.Equal(new[] { 1, 11, 111, 12, 2, 21, 211, 22 }, TreeViewOperate.GetList(nodes).Select(d => d.NodeID));
+            Assert.Same(list[4], TreeViewOperate.GetList(nodes)[0]);
+
+            TreeView view = new TreeView();
+            view.Nodes.AddRange(nodes);
+            TreeViewOperate.SetTreeNodeChecked(view.Nodes, new List<DataNode> { new DataNode(11, 0, 0, "", "t"), new DataNode(22, 0, 0, "", "t") }, true);
+            Assert.Equal(new[] { 11 }, TreeViewOperate.GetCheckedList(nodes[0], true).Select(d => d.NodeID));
+            Assert.Equal(new[] { 11, 22 }, TreeViewOperate.GetCheckedList(nodes, true).Select(d => d.NodeID));
+            Assert.Equal(new[] { 11, 22 }, TreeViewOperate.GetCheckedList(view.Nodes, true).Select(d => d.NodeID));
+            Assert.Equal(6, TreeViewOperate.GetCheckedList(view.Nodes, false).Count);
+
+            Assert.Same(nodes[1].Nodes[0].Nodes[0], TreeViewOperate.GetDataTreeNode(nodes[1], new DataNode(211, 0, 0, "", "t")));
+            Assert.Null(TreeViewOperate.GetDataTreeNode(nodes[1], new DataNode(211, 0, 0, "", "other")));
+            Assert.Null(TreeViewOperate.GetDataTreeNode(nodes[0], new DataNode(211, 0, 0, "", "t")));
+            Assert.Same(nodes[1].Nodes[0].Nodes[0], TreeViewOperate.GetDataTreeNode(view.Nodes, new DataNode(211, 0, 0, "", "t")));
+
+            Assert.Equal(new[] { 21, 2 }, TreeViewOperate.GetParents(list, list[7]).Select(d => d.NodeID));
+            Assert.Empty(TreeViewOperate.GetParents(list, list[4]));
+            Assert.Equal(new[] { 12, 11, 111 }, TreeViewOperate.GetChildren(list, list[4]).Select(d => d.NodeID));
+            Assert.Empty(TreeViewOperate.GetChildren(list, list[7]));
+        }
+
+        [Fact]
+        public void CheckDownwardsAndContextMenus()
+        {
+            DataTreeNode[] nodes = TreeViewOperate.GetTreeNodes(MakeList(), true);
+            TreeViewOperate.SetTreeNodeChecked(nodes[0].Nodes[0], true);
+            Assert.Equal(new[] { 11, 111 }, TreeViewOperate.GetCheckedList(nodes, true).Select(d => d.NodeID));
+            TreeViewOperate.SetAllTreeNodeChecked(nodes[1], true);
+            Assert.Equal(6, TreeViewOperate.GetCheckedList(nodes, true).Count);
+            TreeViewOperate.SetAllTreeNodeChecked(nodes[1], false);
+            Assert.Equal(new[] { 11, 111 }, TreeViewOperate.GetCheckedList(nodes, true).Select(d => d.NodeID));
+
+            // 按数据设置只改变找到的那一个节点
+            TreeViewOperate.SetTreeNodeChecked(nodes[0], new DataNode(111, 0, 0, "", "t"), false);
+            TreeViewOperate.SetTreeNodeChecked(new TreeView().Nodes, new DataNode(1, 0, 0, "", "t"), true);
+            TreeView view = new TreeView();
+            view.Nodes.AddRange(nodes);
+            TreeViewOperate.SetTreeNodeChecked(view.Nodes, new DataNode(2, 0, 0, "", "t"), true);
+            Assert.Equal(new[] { 11, 2 }, TreeViewOperate.GetCheckedList(nodes, true).Select(d => d.NodeID));
+
+            ContextMenuStrip menu = new ContextMenuStrip(), other = new ContextMenuStrip();
+            TreeViewOperate.SetTreeNodeContextMenu(nodes, menu);
+            TreeViewOperate.SetTreeNodeContextMenu(nodes[1], other);
+            Assert.Same(menu, nodes[0].Nodes[0].Nodes[0].ContextMenuStrip);
+            Assert.Same(other, nodes[1].Nodes[0].Nodes[0].ContextMenuStrip);
+            Assert.Same(other, nodes[1].ContextMenuStrip);
+        }
     }
 }

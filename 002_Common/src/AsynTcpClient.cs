@@ -496,6 +496,7 @@ namespace Common
                         this.GetDatagramFromBuffer(iStart, length);
                         iStart = i + iDatagramFootLength;
                         length = 0;
+                        bDatagramHead = false; // 一帧已完整，其后的字节不再属于这一帧
                     }
                     else
                     {
