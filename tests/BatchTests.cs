@@ -15,14 +15,13 @@ namespace Tests
         /// <summary>
         /// 运行一次批处理，等待Stoped，返回每张图片的结果
         /// </summary>
-        static List<ProcessEventArgs> RunBatch(ImageBatchProcess batch, Action<ImageBatchProcess> afterStart = null)
+        static List<ProcessEventArgs> RunBatch(ImageBatchProcess batch)
         {
             List<ProcessEventArgs> results = new List<ProcessEventArgs>();
             ManualResetEvent stoped = new ManualResetEvent(false);
             batch.ProgressUpdated += (s, e) => { lock (results) results.Add(e); };
             batch.Stoped += (s, e) => stoped.Set();
             batch.Start();
-            if (afterStart != null) afterStart(batch);
             Assert.True(stoped.WaitOne(30000), "Stoped was not raised");
             return results;
         }
@@ -61,8 +60,7 @@ namespace Tests
             string bad = Path.Combine(srcDir, "bad.jpg");
             File.WriteAllText(bad, "no image");
             images.Insert(1, new ImageFile { FileName = "bad.jpg", FullName = bad });
-            Bitmap mark = new Bitmap(10, 10);
-            using (Graphics g = Graphics.FromImage(mark)) g.Clear(Color.Lime);
+            Image mark = TestImages.Solid(10, 10, Color.Lime);
             // 按优先级倒序给出：先缩小一半，再在左上角加10×10的水印，转成png，最后改名
             ImageBatchProcess batch = new ImageBatchProcess
             {

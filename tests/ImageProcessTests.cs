@@ -90,13 +90,6 @@ namespace Tests
             return count == 0 ? Rectangle.Empty : Rectangle.FromLTRB(minX, minY, maxX + 1, maxY + 1);
         }
 
-        static Image White(int width, int height)
-        {
-            Bitmap bm = new Bitmap(width, height, PixelFormat.Format24bppRgb);
-            using (Graphics g = Graphics.FromImage(bm)) g.Clear(Color.White);
-            return bm;
-        }
-
         [Theory]
         [InlineData(NinePosition.TOP_LEFT)]
         [InlineData(NinePosition.TOP_MIDDLE)]
@@ -111,7 +104,7 @@ namespace Tests
         {
             InsertText task = new InsertText { Text = "MM", FontSize = 12, ColorBegin = Color.Red, ColorEnd = Color.Red, PosType = PositionType.RELATIVE, RelativePos = pos };
             int count;
-            Rectangle box = RedBounds(task.AddText(White(150, 90)), out count);
+            Rectangle box = RedBounds(task.AddText(TestImages.Solid(150, 90, Color.White)), out count);
 
             Assert.True(count > 0);
             Point center = new Point(box.X + box.Width / 2, box.Y + box.Height / 2);
@@ -124,23 +117,22 @@ namespace Tests
         {
             InsertText task = new InsertText { Text = "MM", FontSize = 12, ColorBegin = Color.Red, ColorEnd = Color.Red, XPosition = 50, YPosition = 40 };
             int regular, bold;
-            Rectangle box = RedBounds(task.AddText(White(150, 90)), out regular);
+            Rectangle box = RedBounds(task.AddText(TestImages.Solid(150, 90, Color.White)), out regular);
             Assert.InRange(box.X, 50, 60);
             Assert.InRange(box.Y, 40, 55);
 
             task.FontStyle = "bold";
-            RedBounds(task.AddText(White(150, 90)), out bold);
+            RedBounds(task.AddText(TestImages.Solid(150, 90, Color.White)), out bold);
             Assert.True(bold > regular);
         }
 
         [Fact]
         public void InsertImageAbsoluteAndNinePositions()
         {
-            Bitmap mark = new Bitmap(10, 10);
-            using (Graphics g = Graphics.FromImage(mark)) g.Clear(Color.Lime);
+            Image mark = TestImages.Solid(10, 10, Color.Lime);
             InsertImage task = new InsertImage { DestImage = mark, DestWidth = 10, DestHeight = 10, XPosition = 3, YPosition = 4 };
 
-            Image img = task.AddImage(White(90, 60));
+            Image img = task.AddImage(TestImages.Solid(90, 60, Color.White));
             Assert.True(IsGreen(TestImages.Pixel(img, 3, 4)) && IsGreen(TestImages.Pixel(img, 12, 13)));
             Assert.False(IsGreen(TestImages.Pixel(img, 2, 3)) || IsGreen(TestImages.Pixel(img, 13, 14)));
 
@@ -149,7 +141,7 @@ namespace Tests
             foreach (NinePosition pos in Enum.GetValues(typeof(NinePosition)))
             {
                 task.RelativePos = pos;
-                img = task.AddImage(White(90, 60));
+                img = task.AddImage(TestImages.Solid(90, 60, Color.White));
                 int x = (int)pos % 3 * 40, y = (int)pos / 3 * 25;
                 Assert.True(IsGreen(TestImages.Pixel(img, x, y)) && IsGreen(TestImages.Pixel(img, x + 9, y + 9)), pos.ToString());
                 Assert.False(IsGreen(TestImages.Pixel(img, 45, 30 - (pos == NinePosition.CENTER ? 20 : 0))), pos.ToString());

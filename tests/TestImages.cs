@@ -31,6 +31,19 @@ namespace Tests
             return bm;
         }
 
+        /// <summary>
+        /// 单色图片（画布或水印）
+        /// </summary>
+        public static Image Solid(int width, int height, Color color)
+        {
+            Bitmap bm = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(bm))
+            {
+                g.Clear(color);
+            }
+            return bm;
+        }
+
         public static string Save(string dir, string name, ImageFormat format, int width = 40, int height = 20)
         {
             string path = Path.Combine(dir, name);
