@@ -113,5 +113,35 @@ namespace Tests
             }
             listener.Stop();
         }
+
+        [Fact]
+        public void ServerDropsConnection()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+
+            // 服务器正常关闭：读到0字节后不再接收，连接显示为断开，Stop不被挂住
+            RecordingClient client = new RecordingClient { ServerIP = "127.0.0.1", Port = port };
+            client.Connect();
+            listener.AcceptTcpClient().Close();
+            client.Start();
+            Assert.True(SpinWait.SpinUntil(() => !client.Connected, 10000));
+            client.Disconnect();
+            client.Stop();
+
+            // 服务器复位连接：发送失败引发DataSentError
+            client = new RecordingClient { ServerIP = "127.0.0.1", Port = port };
+            bool sendError = false;
+            client.DataSentError += (s, e) => sendError = true;
+            client.Connect();
+            TcpClient server = listener.AcceptTcpClient();
+            server.LingerState = new LingerOption(true, 0);
+            server.Close();
+            client.Send("<x>");
+            Assert.True(sendError);
+            client.Disconnect();
+            listener.Stop();
+        }
     }
 }

@@ -314,6 +314,10 @@ namespace Common
             }
             catch (System.Exception ex)
             {
+                if (this.m_sessionClient != null)
+                {
+                    this.m_sessionClient.Client.Close(); // 释放连接失败的套接字
+                }
                 this.OnServerConnectFailed();
                 Common.SysError.WriteErrorMsg(DateTime.Now, "AsynTcpClient.Connect: " + ex.Message);
             }
@@ -341,6 +345,7 @@ namespace Common
                 }
                 else
                 {
+                    this.m_sessionClient.Close(); // 连接已断开，仍须释放套接字
                     this.OnServerDisConnected();
                 }
             }
@@ -366,14 +371,15 @@ namespace Common
             {
                 if ((this.m_sessionClient != null) && this.m_sessionClient.Connected)
                 {
-                    // Encoding.ASCII turns any non-ASCII character into '?'; failures are only
-                    // logged.
+                    // Encoding.ASCII turns any non-ASCII character into '?'; a failure is logged
+                    // and raises DataSentError.
                     this.m_sessionClient.Client.Send(System.Text.Encoding.ASCII.GetBytes(datagram));
                 }
             }
             catch (System.Exception ex)
             {
                 Common.SysError.WriteErrorMsg(DateTime.Now, "AsynTcpClient.Send(string)：" + ex.Message);
+                this.OnDataSentError();
             }
         }
 
@@ -389,6 +395,7 @@ namespace Common
             catch (System.Exception ex)
             {
                 Common.SysError.WriteErrorMsg(DateTime.Now, "AsynTcpClient.Send(byte[]): " + ex.Message);
+                this.OnDataSentError();
             }
         }
         #endregion
@@ -431,11 +438,13 @@ namespace Common
                 int readBytesLength = this.m_sessionClient.Client.EndReceive(iar);
                 iar.AsyncWaitHandle.Close();
 
-                // A zero-byte result still leads back to ReceiveDatagram, which issues another
-                // receive only while the client is open and connected. Any exception in this
-                // method ends the receive chain, because nothing re-arms it from the catch.
+                // A zero-byte result means the server closed the session: the socket is closed,
+                // so ReceiveDatagram, which issues another receive only while the client is open
+                // and connected, returns at once. Any exception in this method ends the receive
+                // chain, because nothing re-arms it from the catch.
                 if (readBytesLength == 0)
                 {
+                    this.m_sessionClient.Client.Close();
                     this.ReceiveDatagram();
                 }
                 else

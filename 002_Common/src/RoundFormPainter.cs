@@ -57,7 +57,8 @@ namespace Common
             {
                 float dia = round * 2f;
                 Graphics g = form.CreateGraphics();
-                Pen p = new Pen(new SolidBrush(Color.DimGray), 1);
+                SolidBrush brush = new SolidBrush(Color.DimGray);
+                Pen p = new Pen(brush, 1);
                 // The half-pixel offset puts the 1-pixel pen on pixel centres, so the outline
                 // stays inside the control's edge; width and height shrink by one to match.
                 float offset = 0.5f;
@@ -80,6 +81,9 @@ namespace Common
                 g.DrawLine(p, width + offset, round + offset, width + offset, height - round + offset);
                 g.DrawLine(p, round + offset, height + offset, width - round + offset, height + offset);
                 g.DrawLine(p, offset, round + offset, offset, height - round + offset);
+                p.Dispose();
+                brush.Dispose();
+                g.Dispose();
             }
             catch (Exception)
             {
