@@ -35,6 +35,10 @@ namespace Tests
             img = ImageProcess.ResizeImage(Load("a.jpg", ImageFormat.Jpeg), new Size(80, 40));
             Assert.Equal(ImageFormat.Jpeg, img.RawFormat);
             Assert.True(TestImages.Near(TestImages.Mark, TestImages.Pixel(img, 8, 8)));
+            // gif读入为带调色板的格式
+            img = ImageProcess.ResizeImage(Load("a.gif", ImageFormat.Gif), new Size(20, 10));
+            Assert.Equal(ImageFormat.Gif, img.RawFormat);
+            Assert.True(TestImages.Near(TestImages.Mark, TestImages.Pixel(img, 2, 2)));
         }
 
         [Theory]
@@ -151,9 +155,10 @@ namespace Tests
         [Theory]
         [InlineData("a.jpg")]
         [InlineData("a.bmp")]
+        [InlineData("a.gif")]
         public void RotateBy90MovesMarkedCorner(string name)
         {
-            Image img = new Rotate { RotateStyle = RotateType.Rotate90FlipNone }.RotateFlip(Load(name, name.EndsWith("jpg") ? ImageFormat.Jpeg : ImageFormat.Bmp));
+            Image img = new Rotate { RotateStyle = RotateType.Rotate90FlipNone }.RotateFlip(Load(name, name.EndsWith("jpg") ? ImageFormat.Jpeg : name.EndsWith("gif") ? ImageFormat.Gif : ImageFormat.Bmp));
 
             Assert.Equal(new Size(20, 40), img.Size);
             // 顺时针90度：左上角的标记到了右上角
@@ -207,6 +212,7 @@ namespace Tests
             // 200,50,10 → 0.3*200+0.59*50+0.11*10 ≈ 90；0,0,255 → 28
             AssertAllWaysAgree(Color.FromArgb(90, 90, 90), Color.FromArgb(28, 28, 28),
                 ImageProcess.SetGrayscaleUnsafe, ImageProcess.SetGrayscaleUseBlock, ImageProcess.SetGrayscale, new ChangeGray().SetGray);
+            Assert.NotNull(new ChangeGray().SetGray(Load("a.gif", ImageFormat.Gif)));
         }
 
         [Fact]
@@ -214,6 +220,7 @@ namespace Tests
         {
             AssertAllWaysAgree(Color.FromArgb(55, 205, 245), Color.FromArgb(255, 255, 0),
                 ImageProcess.SetInvertUnsafe, ImageProcess.SetInvertUseBlock, ImageProcess.SetInvert, new ChangeNor().SetNor);
+            Assert.NotNull(new ChangeNor().SetNor(Load("a.gif", ImageFormat.Gif)));
         }
 
         [Fact]

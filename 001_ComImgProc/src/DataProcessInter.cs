@@ -528,7 +528,7 @@ namespace ComImgProc
                         {
                             fontName = "Times New Roman";
                         }
-                        if (fontSize.Equals(null))
+                        if (fontSize <= 0)
                         {
                             fontSize = 10.0f;
                         }
@@ -551,6 +551,7 @@ namespace ComImgProc
                                     TempstyleType = System.Drawing.FontStyle.Strikeout;
                                     break;
                             }
+                            myFont.Dispose();
                             myFont = new Font(fontName, fontSize, TempstyleType); //绘制文本的字体对象
                         }
                         g.TextRenderingHint = TextRenderingHint.AntiAlias;//高质量,抗锯齿
@@ -558,6 +559,8 @@ namespace ComImgProc
                         StringFormat sf = StringFormat.GenericTypographic;
                         sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;//测量后面的空格
                         dimension = g.MeasureString(text, myFont, PointF.Empty, sf);
+                        myFont.Dispose();
+                        g.Dispose();
                         switch (relativePos)
                         {
                             case NinePosition.TOP_LEFT:

@@ -184,6 +184,9 @@ namespace ComImgProc
             }
             catch (Exception)
             {
+                //未能开始处理（如未设置源文件列表），也告知处理结束
+                stopEvent.Set();
+                OnStoped();
             }
         }
         /// <summary>
@@ -428,10 +431,9 @@ namespace ComImgProc
                                             OnProgressUpdated(new ProcessEventArgs(true, ""));
                                             break;
                                         case ProcessMethod.NO_ACTION:
-                                            break;
                                         case ProcessMethod.NO_TO_CURRENT:
-                                            break;
                                         case ProcessMethod.NO_TO_ALL:
+                                            OnProgressUpdated(new ProcessEventArgs(false, "文件已存在，未覆盖：" + destFile));
                                             break;
                                     }
                                 }
@@ -457,19 +459,15 @@ namespace ComImgProc
                         {
                             OnProgressUpdated(new ProcessEventArgs(false, e.Message));
                         }
+                        finally
+                        {
+                            //每张图片处理后即释放，不等整批结束
+                            if (srcImage != null) srcImage.Dispose();
+                            if (destImage != null) destImage.Dispose();
+                            srcImage = destImage = null;
+                        }
 
                     }
-                    //END 一个线程处理完成,统计多线程是否处理结束
-                    lock (pThreadCountLock)
-                    {
-                        pThreadCount--;
-                        if (pThreadCount == 0)
-                        {
-                            //所有线程结束
-                            stopEvent.Set();
-                            OnStoped();
-                        }
-                    } 
                 }
             }
             catch (Exception)
@@ -487,6 +485,17 @@ namespace ComImgProc
                     destImage.Dispose();
                 }
                 destImage = null;
+                //END 一个线程处理完成（出错时也算）,统计多线程是否处理结束
+                lock (pThreadCountLock)
+                {
+                    pThreadCount--;
+                    if (pThreadCount == 0)
+                    {
+                        //所有线程结束
+                        stopEvent.Set();
+                        OnStoped();
+                    }
+                } 
             }
         }
         #endregion

@@ -21,14 +21,26 @@ namespace ComImgProc
             {
                 FileStream fs = null;
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-                img = Image.FromStream(fs);
+                MemoryStream ms = new MemoryStream(); // 图像须一直保留其流，故读入内存流，文件随即关闭
+                fs.CopyTo(ms);
                 fs.Close();
+                img = Image.FromStream(ms);
             }
             catch (Exception e)
             {
                 img = null;
             }
             return img;
+        }
+
+        /// <summary>
+        /// 绘制用的像素格式：带调色板的格式不能创建Graphics，改用32位ARGB
+        /// </summary>
+        /// <param name="img">原始图像</param>
+        /// <returns>像素格式</returns>
+        private static PixelFormat GetDrawFormat(Image img)
+        {
+            return (img.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : img.PixelFormat;
         }
 
         /// <summary>
@@ -45,7 +57,7 @@ namespace ComImgProc
             int destWidth = size.Width;
             int destHeight = size.Height;
             //声明Bitmap对象
-            Bitmap b = new Bitmap(destWidth, destHeight, imgToResize.PixelFormat);//重点注意format参数
+            Bitmap b = new Bitmap(destWidth, destHeight, GetDrawFormat(imgToResize));//重点注意format参数
 
             //声明Graphics对象
             Graphics g = Graphics.FromImage(b);
@@ -101,7 +113,7 @@ namespace ComImgProc
             }
 
             //声明Bitmap对象
-            Bitmap b = new Bitmap(destWidth, destHeight, imgToResize.PixelFormat);//重点注意format参数
+            Bitmap b = new Bitmap(destWidth, destHeight, GetDrawFormat(imgToResize));//重点注意format参数
 
             //声明Graphics对象
             Graphics g = Graphics.FromImage(b);
@@ -167,11 +179,12 @@ namespace ComImgProc
                         ms.Close();
                         break;
                     case "ico":
-                        ms1 = File.Create(destFile);
-                        bm = new Bitmap(srcImg);
-                        ico = BitmapToIcon(bm, false, width, height);
-                        ico.Save(ms1);
-                        ms1.Close();
+                        using (ms1 = File.Create(destFile)) // 图标生成失败时也关闭文件
+                        {
+                            bm = new Bitmap(srcImg);
+                            ico = BitmapToIcon(bm, false, width, height);
+                            ico.Save(ms1);
+                        }
                         break;
                     default:
                         return false;
@@ -313,7 +326,9 @@ namespace ComImgProc
                         cutr.Y = 0;
                     }
                 }
-                nbm = nbm.Clone(cutr, nbm.PixelFormat);
+                System.Drawing.Bitmap scaled = nbm;
+                nbm = scaled.Clone(cutr, scaled.PixelFormat);
+                scaled.Dispose();
             }
             System.Drawing.Icon icon = System.Drawing.Icon.FromHandle(nbm.GetHicon());
             nbm.Dispose();
@@ -372,6 +387,7 @@ namespace ComImgProc
                 }
                 Image img = FromFile(fileName);
                 imgFile.Resolution = img.Width + "×" + img.Height;
+                img.Dispose();
             }
             catch (Exception ex)
             {
@@ -390,7 +406,7 @@ namespace ComImgProc
             Image img = null;
             try
             {
-                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, srcImg.PixelFormat);
+                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, GetDrawFormat(srcImg));
                 Graphics g = Graphics.FromImage(bm);
                 g.DrawImage(srcImg, 0, 0);
                 g.Dispose();
@@ -430,7 +446,7 @@ namespace ComImgProc
             Image img = null;
             try
             {
-                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, srcImg.PixelFormat);
+                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, GetDrawFormat(srcImg));
                 Graphics g = Graphics.FromImage(bm);
                 g.DrawImage(srcImg, 0, 0);
                 g.Dispose();
@@ -479,7 +495,7 @@ namespace ComImgProc
             Image img = null;
             try
             {
-                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, srcImg.PixelFormat);
+                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, GetDrawFormat(srcImg));
                 Graphics g = Graphics.FromImage(bm);
                 g.DrawImage(srcImg, 0, 0);
                 g.Dispose();
@@ -534,7 +550,7 @@ namespace ComImgProc
             Image img = null;
             try
             {
-                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, srcImg.PixelFormat);
+                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, GetDrawFormat(srcImg));
                 Graphics g = Graphics.FromImage(bm);
                 g.DrawImage(srcImg, 0, 0);
                 g.Dispose();
@@ -572,7 +588,7 @@ namespace ComImgProc
             Image img = null;
             try
             {
-                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, srcImg.PixelFormat);
+                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, GetDrawFormat(srcImg));
                 Graphics g = Graphics.FromImage(bm);
                 g.DrawImage(srcImg, 0, 0);
                 g.Dispose();
@@ -621,7 +637,7 @@ namespace ComImgProc
             Image img = null;
             try
             {
-                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, srcImg.PixelFormat);
+                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, GetDrawFormat(srcImg));
                 Graphics g = Graphics.FromImage(bm);
                 g.DrawImage(srcImg, 0, 0);
                 g.Dispose();
@@ -677,7 +693,7 @@ namespace ComImgProc
             Image img = null;
             try
             {
-                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, srcImg.PixelFormat);
+                Bitmap bm = new Bitmap(srcImg.Width, srcImg.Height, GetDrawFormat(srcImg));
                 Graphics g = Graphics.FromImage(bm);
                 g.DrawImage(srcImg, 0, 0);
                 g.Dispose();
@@ -722,7 +738,7 @@ namespace ComImgProc
                 {
                     fontName = "Times New Roman";
                 }
-                if (fontSize.Equals(null))
+                if (fontSize <= 0)
                 {
                     fontSize = 10;
                 }
@@ -749,6 +765,7 @@ namespace ComImgProc
                         default:
                             break;
                     }
+                    f.Dispose();
                     f = new Font(fontName, fontSize, fs);
                 }
                 // 设置文本所占用的区域，区域的大小直接影响到文字的渐变，如果rect比text占用的区域小，那么文本与区域之间就是横跨的位置
@@ -756,6 +773,9 @@ namespace ComImgProc
                 width = (width == 0) ? 10 : width;
                 LinearGradientBrush brush1 = new LinearGradientBrush(new Rectangle(0, 0, width, (int)fontSize), color1, color2, LinearGradientMode.Vertical);
                 g.DrawString(text, f, brush1, xPosition, yPosition);
+                brush1.Dispose();
+                f.Dispose();
+                g.Dispose();
                 img = srcImg;
             }
             catch (Exception e)
@@ -786,6 +806,7 @@ namespace ComImgProc
                     RectangleF bim = new RectangleF(xPosition, yPosition, destWidth, destHeight);
                     g.DrawImage(insertImg, bim);
                 }
+                g.Dispose();
                 img = srcImg;
             }
             catch (Exception e)
