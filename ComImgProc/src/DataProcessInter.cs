@@ -217,7 +217,7 @@ namespace ComImgProc
         {
             this.Name = TaskName.CHANGE_FILE_TYPE;
             this.Type = TaskType.CHANGE_FILE_TYPE;
-            this.Priority = 1;
+            this.Priority = PrioriyOne;
         }
 
         public String FileFormat           
@@ -310,7 +310,7 @@ namespace ComImgProc
         {
             this.Name = TaskName.CHANGE_GRAY;
             this.Type = TaskType.CHANGE_GRAY;
-            this.Priority = 1;
+            this.Priority = PrioriyOne;
         }
         public Image SetGray(Image srcImage)
         {
@@ -349,7 +349,7 @@ namespace ComImgProc
         {
             this.Name = TaskName.ROTATE_FLIP;
             this.Type = TaskType.ROTATE_FLIP;
-            this.Priority = 1;
+            this.Priority = PrioriyOne;
         }
         public RotateType RotateStyle
         {
@@ -453,7 +453,7 @@ namespace ComImgProc
         {
             this.Name = TaskName.ADD_TEXT;
             this.Type = TaskType.ADD_TEXT;
-            this.Priority = 1;
+            this.Priority = PrioriyOne;
         }
         public String Text
         {
@@ -624,7 +624,7 @@ namespace ComImgProc
         {
             this.Name = TaskName.CHANGE_NOR;
             this.Type = TaskType.CHANGE_NOR;
-            this.Priority = 1;
+            this.Priority = PrioriyOne;
         }
         public Image SetNor(Image srcImage)
         {
