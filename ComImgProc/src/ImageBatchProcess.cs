@@ -70,7 +70,7 @@ namespace ComImgProc
         /// <summary>
         /// 同名文件处理的同步锁
         /// </summary>
-        private Object pMethod = new Object();
+        private Object pMethodLock = new Object();
         /// <summary>
         /// 停止事件状态对象
         /// </summary>
@@ -395,7 +395,7 @@ namespace ComImgProc
                             //保存图像
                             if (File.Exists(destFile) == true)
                             {
-                                lock (pMethod)
+                                lock (pMethodLock)
                                 {
                                     //提醒用户同名冲突
                                     howToProcess.Msg = "文件已存在，是否覆盖？\r\n" + destFile;

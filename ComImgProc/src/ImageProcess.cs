@@ -803,8 +803,8 @@ namespace ComImgProc
                 Graphics g = Graphics.FromImage(srcImg);
                 if (insertImg != null)
                 {
-                    RectangleF bim = new RectangleF(xPosition, yPosition, destWidth, destHeight);
-                    g.DrawImage(insertImg, bim);
+                    RectangleF destRect = new RectangleF(xPosition, yPosition, destWidth, destHeight);
+                    g.DrawImage(insertImg, destRect);
                 }
                 g.Dispose();
                 img = srcImg;

@@ -101,7 +101,7 @@ namespace ComImgProc
         /// <returns>添加水印后的图像，失败返回null</returns>
         public Image AddImage(Image srcImage)
         {
-            Image cloneImg = null;
+            Image markedImage = null;
             try
             {
                 // 添加水印，判断位置类型
@@ -109,7 +109,7 @@ namespace ComImgProc
                 {
                     case PositionType.ABSOLUTE:
                         // 绝对坐标添加
-                        cloneImg = ImageProcess.InsertImage(srcImage, destImage, xPosition, yPosition, destWidth, destHeight);
+                        markedImage = ImageProcess.InsertImage(srcImage, destImage, xPosition, yPosition, destWidth, destHeight);
                         break;
                     case PositionType.RELATIVE:
                         // 相对坐标添加
@@ -156,7 +156,7 @@ namespace ComImgProc
                             default:
                                 break;
                         }
-                        cloneImg = ImageProcess.InsertImage(srcImage, destImage, absoluteX + xPosition, absoluteY + yPosition, destWidth, destHeight);
+                        markedImage = ImageProcess.InsertImage(srcImage, destImage, absoluteX + xPosition, absoluteY + yPosition, destWidth, destHeight);
                         break;
                     default:
                         break;
@@ -164,9 +164,9 @@ namespace ComImgProc
             }
             catch (Exception ex)
             {
-                cloneImg = null;
+                markedImage = null;
             }
-            return cloneImg;
+            return markedImage;
         }
 
     }
