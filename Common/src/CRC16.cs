@@ -13,7 +13,7 @@ namespace Common
         public static short CRC_CCITT(int flag, byte[] bytes)
         {
             int value = 0; // 初始值  
-            int ploy = 0x1021; // 生成多项式  
+            int poly = 0x1021; // 生成多项式  
             switch (flag)
             {
                 case 1:
@@ -35,7 +35,7 @@ namespace Common
                     var c15 = ((value >> 15 & 1) == 1);
                     value <<= 1;
                     if (c15 ^ bit)
-                        value ^= ploy;
+                        value ^= poly;
                 }
             }
             // The value grows past 16 bits while shifting, but only bit 15 is tested. The mask
