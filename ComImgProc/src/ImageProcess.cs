@@ -19,8 +19,7 @@ namespace ComImgProc
             Image img = null;
             try
             {
-                FileStream fs = null;
-                fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
+                FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 MemoryStream ms = new MemoryStream(); // 图像须一直保留其流，故读入内存流，文件随即关闭
                 fs.CopyTo(ms);
                 fs.Close();
@@ -87,10 +86,8 @@ namespace ComImgProc
 
             // 设置按什么比例来改变图片
             float percent = 0.0f;
-            float percent_w = 0.0f;
-            float percent_h = 0.0f;
-            percent_w = (float)size.Width / (float)sourceWidth;
-            percent_h = (float)size.Height / (float)sourceHeight;
+            float percent_w = (float)size.Width / sourceWidth;
+            float percent_h = (float)size.Height / sourceHeight;
             if (percent_h < percent_w)
                 percent = percent_h;
             else
