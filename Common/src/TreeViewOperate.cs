@@ -177,8 +177,7 @@ namespace Common
                 List<DataNode> list = new List<DataNode>();
                 if (node != null)
                 {
-                    DataNode d = node.Data;
-                    list.Add(d);
+                    list.Add(node.Data);
                     for (int i = 0; i < node.Nodes.Count; i++)
                     {
                         list.AddRange(GetList((DataTreeNode)node.Nodes[i]));
@@ -231,8 +230,7 @@ namespace Common
                 {
                     if (node.Checked == isChecked)
                     {
-                        DataNode d = node.Data;
-                        list.Add(d);
+                        list.Add(node.Data);
                     }
                     for (int i = 0; i < node.Nodes.Count; i++)
                     {
@@ -562,15 +560,13 @@ namespace Common
                 {
                     list = new List<DataNode>();
                     //首先获取子节点
-                    DataNode cNode = null;
                     for (int i = 0; i < fullList.Count; i++)
                     {
                         if (fullList[i].ParentNodeID == data.NodeID)
                         {
-                            cNode = fullList[i];
                             list.Add(fullList[i]);
                             //再继续取出子节点的子节点
-                            list.AddRange(GetChildren(fullList, cNode));
+                            list.AddRange(GetChildren(fullList, fullList[i]));
                         }
                     }
                 }
